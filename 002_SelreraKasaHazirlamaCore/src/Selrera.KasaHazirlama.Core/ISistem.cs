@@ -26,10 +26,3 @@ public interface ISistem
     KomutSonucu Calistir(string dosya, string argumanlar, System.Text.Encoding? cikti = null, int zamanAsimiSn = 120
     );
 }
-
-public enum WindowsAnaSurum
-{
-    Windows10,
-    Windows11,
-    Desteklenmiyor,
-}

@@ -43,7 +43,7 @@ public static class Katalog
 
     static ServisMaddesi _Servis(ISistem s, string servis, ServisBaslangici hedef, string baslik, string aciklama,
         Oneri oneri = Oneri.Onerilen) =>
-        new ServisMaddesi(s, servis, hedef, baslik, aciklama, oneri);
+        new ServisMaddesi(s, "servis." + servis, servis, Bolum.Servisler, baslik, aciklama, oneri, hedef);
 
     static UygulamaMaddesi _Uygulama(ISistem s, UygulamaListesi uygulamalar, string kimlik, string baslik,
         string aciklama, Oneri oneri, params string[] desen) =>

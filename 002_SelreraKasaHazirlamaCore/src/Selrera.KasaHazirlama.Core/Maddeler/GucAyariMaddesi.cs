@@ -11,12 +11,12 @@ public sealed class GucAyariMaddesi(string kimlik, string baslik, string aciklam
     public override MaddeDurumu Oku()
     {
         if (GucApi.Oku(GucApi.EtkinPlan(), grup, ayar) is not ({ } ac, var dc))
-            return new MaddeDurumu(Uygulandi: true, "Yok", bicim(hedefAc));
+            return new MaddeDurumu(Uygun: true, "Yok", bicim(hedefAc));
 
         return new MaddeDurumu(
-            Uygulandi: ac == hedefAc && (hedefDc is null || dc is null || dc == hedefDc),
-            Aciklama: bicim(ac) + (hedefDc is not null && dc is { } d && d != ac ? $" (pilde {bicim(d)})" : ""),
-            HedefAciklamasi: bicim(hedefAc));
+            Uygun: ac == hedefAc && (hedefDc is null || dc is null || dc == hedefDc),
+            Simdi: bicim(ac) + (hedefDc is not null && dc is { } d && d != ac ? $" (pilde {bicim(d)})" : ""),
+            Hedef: bicim(hedefAc));
     }
 
     public override string Uygula()
