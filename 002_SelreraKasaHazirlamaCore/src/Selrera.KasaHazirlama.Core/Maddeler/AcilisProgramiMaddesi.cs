@@ -19,10 +19,10 @@ public sealed class AcilisProgramiMaddesi(ISistem sistem, AcilisKaydi kayit) : M
     private const string Onay = @"\Software\Microsoft\Windows\CurrentVersion\Explorer\StartupApproved\Run";
 
     // ISistem değerleri listeleyemez; iki kökün Run değerleri tek PowerShell çağrısıyla JSON gelir.
-    private const string BulKomutu = "$l = foreach ($k in 'HKCU', 'HKLM') { $a = Get-Item -LiteralPath " +
+    private const string BulKomutu = "$l = @(foreach ($k in 'HKCU', 'HKLM') { $a = Get-Item -LiteralPath " +
         "\"$($k):" + Run + "\" -ErrorAction SilentlyContinue; if ($a) { foreach ($n in $a.GetValueNames()) { " +
-        "if ($n) { [ordered]@{ Kok = $k; Ad = $n; Komut = [string]$a.GetValue($n) } } } } }; " +
-        "ConvertTo-Json -Compress -InputObject @($l)";
+        "if ($n) { [ordered]@{ Kok = $k; Ad = $n; Komut = [string]$a.GetValue($n) } } } } }); " +
+        "ConvertTo-Json -Compress -InputObject $l";
 
     public static List<AcilisKaydi> Bul(ISistem sistem)
     {
