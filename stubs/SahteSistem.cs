@@ -20,7 +20,7 @@ public sealed class SahteSistem : ISistem
     public object? KayitOku(string anahtar, string ad) =>
         degerler.TryGetValue((anahtar, ad), out var d) ? d.Deger : null;
 
-    public RegistryValueKind? Tur(string anahtar, string ad) =>
+    public RegistryValueKind? KayitTuru(string anahtar, string ad) =>
         degerler.TryGetValue((anahtar, ad), out var d) ? d.Tur : null;
 
     public void KayitYaz(string anahtar, string ad, object deger, RegistryValueKind tur) =>

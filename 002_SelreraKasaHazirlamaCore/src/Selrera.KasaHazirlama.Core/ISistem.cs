@@ -11,6 +11,9 @@ public interface ISistem
     /// <summary>Kayıt defteri değerini okur (değer yoksa ya da anahtar yoksa <see langword="null"/> döndürür).</summary>
     object? KayitOku(string anahtar, string ad);
 
+    /// <summary>Kayıt defteri değerinin türünü okur (değer yoksa <see langword="null"/> döndürür).</summary>
+    RegistryValueKind? KayitTuru(string anahtar, string ad);
+
     /// <summary>Kayıt defterine bir değer yazar.</summary>
     void KayitYaz(string anahtar, string ad, object deger, RegistryValueKind tur);
 

@@ -35,6 +35,14 @@ public sealed class GercekSistem : ISistem
             return k?.GetValue(ad, null, RegistryValueOptions.DoNotExpandEnvironmentNames);
     }
 
+    public RegistryValueKind? KayitTuru(string anahtar, string ad)
+    {
+        var (kok, yol) = Ayir(anahtar);
+        using (kok)
+        using (var k = kok.OpenSubKey(yol))
+            return k?.GetValue(ad) is null ? null : k.GetValueKind(ad);
+    }
+
     public void KayitYaz(string anahtar, string ad, object deger, RegistryValueKind tur)
     {
         var (kok, yol) = Ayir(anahtar);

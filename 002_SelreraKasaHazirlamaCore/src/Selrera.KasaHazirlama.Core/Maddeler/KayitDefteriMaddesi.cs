@@ -85,14 +85,16 @@ public sealed class KayitDefteriMaddesi : MaddeTabani
         }
     }
 
-    private static EskiDeger Yedekle(object? mevcut, KayitDegeri d) => mevcut switch
+    private EskiDeger Yedekle(object? mevcut, KayitDegeri d) => mevcut switch
     {
         null => new EskiDeger(d.Anahtar, d.Ad, false, null, null),
         int i => new EskiDeger(d.Anahtar, d.Ad, true, nameof(RegistryValueKind.DWord), i.ToString()),
         long l => new EskiDeger(d.Anahtar, d.Ad, true, nameof(RegistryValueKind.QWord), l.ToString()),
         byte[] b => new EskiDeger(d.Anahtar, d.Ad, true, nameof(RegistryValueKind.Binary), Convert.ToBase64String(b)),
         string[] s => new EskiDeger(d.Anahtar, d.Ad, true, nameof(RegistryValueKind.MultiString), JsonSerializer.Serialize(s)),
-        _ => new EskiDeger(d.Anahtar, d.Ad, true, nameof(RegistryValueKind.String), mevcut.ToString())
+        // Metin String ya da ExpandString olabilir; tür kayıttan okunur.
+        _ => new EskiDeger(d.Anahtar, d.Ad, true,
+            (_sistem.KayitTuru(d.Anahtar, d.Ad) ?? RegistryValueKind.String).ToString(), mevcut.ToString())
     };
 
     internal static bool Esit(object? mevcut, object? hedef) => (mevcut, hedef) switch
