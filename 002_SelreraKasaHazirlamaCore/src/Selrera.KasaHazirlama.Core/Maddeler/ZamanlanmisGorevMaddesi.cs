@@ -49,7 +49,14 @@ public sealed class ZamanlanmisGorevMaddesi(string kimlik, Bolum bolum, string b
         foreach (var (yol, gorev) in Bul(gorevler))
         {
             if (!(bool)gorev.Enabled) continue;
-            gorev.Enabled = false;
+            try { gorev.Enabled = false; }
+            catch
+            {
+                // Biri kapatılamazsa (ör. erişim reddedildi) önce kapatılanlar yeniden açılır: madde hata
+                // verir ve yedeğe yazılmaz, kapalı kalan görev de kalmaz.
+                foreach (var (_, g) in Bul(kapatilan)) g.Enabled = true;
+                throw;
+            }
             kapatilan.Add(yol);
         }
         return JsonSerializer.Serialize(kapatilan);
