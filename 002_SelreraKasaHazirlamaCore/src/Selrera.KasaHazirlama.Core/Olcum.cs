@@ -27,7 +27,8 @@ public sealed record Olcum(DateTime Zaman, string Not,
         {
             using var os = new ManagementObjectSearcher(
                 "SELECT TotalVisibleMemorySize, FreePhysicalMemory FROM Win32_OperatingSystem");
-            foreach (ManagementBaseObject m in os.Get())
+            using var isletim = os.Get();
+            foreach (ManagementBaseObject m in isletim)
                 using (m)
                 {
                     var toplamKb = Convert.ToDouble(m["TotalVisibleMemorySize"]);   // KB
@@ -36,7 +37,9 @@ public sealed record Olcum(DateTime Zaman, string Not,
                     kullanilan = (toplamKb - bosKb) / 1024 / 1024;
                 }
             using var svc = new ManagementObjectSearcher("SELECT Name FROM Win32_Service WHERE State = 'Running'");
-            servis = svc.Get().Count;
+            using var hizmetler = svc.Get();
+            foreach (ManagementBaseObject m in hizmetler)
+                using (m) servis++;
         }
         catch (ManagementException) { /* WMI alınamadıysa sıfır kalsın; ölçüm engeli yok */ }
 

@@ -20,7 +20,12 @@ public sealed class UsbGucYonetimiMaddesi() : MaddeTabani(
     private static List<ManagementObject> Aygitlar()
     {
         using var s = new ManagementObjectSearcher(@"root\WMI", "SELECT * FROM MSPower_DeviceEnable");
-        return s.Get().Cast<ManagementObject>().Where(o => UsbMi(o["InstanceName"]?.ToString() ?? "")).ToList();
+        using var hepsi = s.Get();
+        var usb = new List<ManagementObject>();
+        foreach (ManagementObject o in hepsi)
+            if (UsbMi(o["InstanceName"]?.ToString() ?? "")) usb.Add(o);
+            else o.Dispose();
+        return usb;
     }
 
     public override bool Gecerli(SistemBilgisi s)
