@@ -56,6 +56,10 @@ public sealed class DefenderMuafiyetiMaddesi(ISistem sistem) : MaddeTabani("kasa
         var kasa = Klasorler().ToHashSet(StringComparer.OrdinalIgnoreCase);
         var eklenmis = System.Text.Json.JsonSerializer.Deserialize<List<string>>(eskiDeger) ?? [];
         foreach (var k in eklenmis.Where(kasa.Contains))
-            SistemYardimcilari.PowerShell(sistem, "Remove-MpPreference -ExclusionPath " + SistemYardimcilari.PsMetin(k), 300);
+        {
+            var r = SistemYardimcilari.PowerShell(sistem, "Remove-MpPreference -ExclusionPath " + SistemYardimcilari.PsMetin(k), 300);
+            if (!r.Basarili)
+                throw new InvalidOperationException(r.Cikti);
+        }
     }
 }

@@ -30,6 +30,10 @@ public sealed class HazirdaBeklemeMaddesi(ISistem sistem) : MaddeTabani(
     public override void GeriAl(string eskiDeger)
     {
         if (eskiDeger == "acik")
-            sistem.Calistir(SistemYardimcilari.Sistem32("powercfg.exe"), "/hibernate on");
+        {
+            var r = sistem.Calistir(SistemYardimcilari.Sistem32("powercfg.exe"), "/hibernate on");
+            if (!r.Basarili)
+                throw new InvalidOperationException(r.Cikti);
+        }
     }
 }
