@@ -35,11 +35,15 @@ public static class YedekDeposu
         JsonSerializer.Deserialize<YedekDosyasi>(File.ReadAllText(yol))
         ?? throw new InvalidOperationException("Yedek bozuk: " + yol);
 
-    /// <summary>Kayıtlı yedekler, en yenisi önce.</summary>
+    /// <summary>Kayıtlı yedekler, en yenisi önce. Okunamayan (bozuk, yarım yazılmış) dosya listelenmez.</summary>
     public static List<(string Yol, YedekDosyasi Yedek)> Listele() =>
         !Directory.Exists(VeriKlasoru.Yedekler) ? [] :
         Directory.GetFiles(VeriKlasoru.Yedekler, "*.json")
-            .Select(y => (y, Oku(y)))
+            .SelectMany(y =>
+            {
+                try { return new[] { (y, Oku(y)) }; }
+                catch (JsonException) { return []; }
+            })
             .OrderByDescending(y => y.Item2.Zaman)
             .ToList();
 }
