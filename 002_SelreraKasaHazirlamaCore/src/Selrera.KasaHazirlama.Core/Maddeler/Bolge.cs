@@ -27,7 +27,7 @@ public sealed class WindowsDiliMaddesi(ISistem sistem) : MaddeTabani("kasa.windo
 
     private Eski Durum()
     {
-        var k = SistemYardimcilari.PowerShell(sistem, OkuKomutu, 300);
+        var k = sistem.PowerShell(OkuKomutu, 300);
         if (!k.Basarili)
             throw new InvalidOperationException(k.Cikti);
         return JsonSerializer.Deserialize<Eski>(k.Cikti.Split('\n').Last(l => l.TrimStart().StartsWith('{')))
@@ -59,8 +59,7 @@ public sealed class WindowsDiliMaddesi(ISistem sistem) : MaddeTabani("kasa.windo
 
         // Dil paketi indirilir, Türkçe öne, öteki diller arkasından gelir. Ayarlar karşılama
         // ekranına ve yeni kullanıcılara da kopyalanır.
-        var k = SistemYardimcilari.PowerShell(sistem,
-            "$ErrorActionPreference = 'Stop'; " +
+        var k = sistem.PowerShell("$ErrorActionPreference = 'Stop'; " +
             "if (-not (Get-Command Install-Language -ErrorAction SilentlyContinue)) { throw 'Bu Windows " +
             "sürümünde Install-Language yok (Windows 10 21H2 ve üstü gerekir). Ayarlar > Saat ve dil > Dil > Türkçe " +
             "ekleyin.' }; Install-Language tr-TR -CopyToSettings | Out-Null; $l = New-WinUserLanguageList tr-TR; " +
@@ -84,8 +83,7 @@ public sealed class WindowsDiliMaddesi(ISistem sistem) : MaddeTabani("kasa.windo
             .Any(x => !Regex.IsMatch(x, @"^[A-Za-z]{2,3}(-[A-Za-z0-9]{2,8})*$")))
             throw new ArgumentException("Yedekte geçersiz dil adı");
         var diller = string.Join(", ", d.KullaniciDilleri.Select(SistemYardimcilari.PsMetin));
-        var k = SistemYardimcilari.PowerShell(sistem,
-            "$ErrorActionPreference = 'Stop'; " +
+        var k = sistem.PowerShell("$ErrorActionPreference = 'Stop'; " +
             $"$l = New-WinUserLanguageList {SistemYardimcilari.PsMetin(d.KullaniciDilleri.FirstOrDefault() ?? "en-US")}; " +
             $"foreach ($d in @({diller}) | Select-Object -Skip 1) {{ $l.Add($d) }}; " +
             "Set-WinUserLanguageList $l -Force; " +
@@ -154,7 +152,7 @@ public sealed class BolgeMaddesi(ISistem sistem) : MaddeTabani("kasa.bolge", Bol
     {
         if (!Regex.IsMatch(kultur, @"^[A-Za-z]{2,3}(-[A-Za-z0-9]{2,8})*$"))
             throw new ArgumentException("Geçersiz bölge adı");
-        var k = SistemYardimcilari.PowerShell(sistem, "Set-Culture " + SistemYardimcilari.PsMetin(kultur), 300);
+        var k = sistem.PowerShell("Set-Culture " + SistemYardimcilari.PsMetin(kultur), 300);
         if (!k.Basarili)
             throw new InvalidOperationException(k.Cikti);
     }

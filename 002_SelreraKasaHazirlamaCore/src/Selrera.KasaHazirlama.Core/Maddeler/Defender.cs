@@ -25,7 +25,7 @@ public sealed class DefenderMuafiyetiMaddesi(ISistem sistem) : MaddeTabani("kasa
 
     private HashSet<string> Mevcut()
     {
-        var k = SistemYardimcilari.PowerShell(sistem, "(Get-MpPreference).ExclusionPath", 300);
+        var k = sistem.PowerShell("(Get-MpPreference).ExclusionPath", 300);
         return new HashSet<string>(k.Cikti.Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries),
             StringComparer.OrdinalIgnoreCase);
     }
@@ -44,7 +44,7 @@ public sealed class DefenderMuafiyetiMaddesi(ISistem sistem) : MaddeTabani("kasa
         var eklenecek = Klasorler().Where(k => !muaf.Contains(k)).ToList();
         foreach (var k in eklenecek)
         {
-            var r = SistemYardimcilari.PowerShell(sistem, "Add-MpPreference -ExclusionPath " + SistemYardimcilari.PsMetin(k), 300);
+            var r = sistem.PowerShell("Add-MpPreference -ExclusionPath " + SistemYardimcilari.PsMetin(k), 300);
             if (!r.Basarili)
                 throw new InvalidOperationException(r.Cikti);
         }
@@ -57,7 +57,7 @@ public sealed class DefenderMuafiyetiMaddesi(ISistem sistem) : MaddeTabani("kasa
         var eklenmis = System.Text.Json.JsonSerializer.Deserialize<List<string>>(eskiDeger) ?? [];
         foreach (var k in eklenmis.Where(kasa.Contains))
         {
-            var r = SistemYardimcilari.PowerShell(sistem, "Remove-MpPreference -ExclusionPath " + SistemYardimcilari.PsMetin(k), 300);
+            var r = sistem.PowerShell("Remove-MpPreference -ExclusionPath " + SistemYardimcilari.PsMetin(k), 300);
             if (!r.Basarili)
                 throw new InvalidOperationException(r.Cikti);
         }
