@@ -26,6 +26,5 @@ public interface ISistem
     /// <summary>Dış bir işlem çalıştırır ve sonucunu döndürür.</summary>
     /// <param name="cikti">Çıktının kodlaması.</param>
     /// <param name="zamanAsimiSn">Saniye cinsinden zaman aşımı.</param>
-    KomutSonucu Calistir(string dosya, string argumanlar, System.Text.Encoding? cikti = null, int zamanAsimiSn = 120
-    );
+    KomutSonucu Calistir(string dosya, string argumanlar, System.Text.Encoding? cikti = null, int zamanAsimiSn = 120);
 }

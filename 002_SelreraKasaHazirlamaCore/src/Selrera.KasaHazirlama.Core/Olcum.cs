@@ -57,10 +57,10 @@ public sealed record Olcum(DateTime Zaman, string Not,
             using var reader = new EventLogReader(
                 new EventLogQuery("Microsoft-Windows-Diagnostics-Performance/Operational",
                                   PathType.LogName, "*[System[(EventID=100)]]") { ReverseDirection = true });
-            using var event_ = reader.ReadEvent();
-            if (event_ == null) return null;
+            using var olay = reader.ReadEvent();
+            if (olay == null) return null;
             // BootTime (ms) olayın verisinde; alan adına göre bulunuyor.
-            return double.TryParse(XDocument.Parse(event_.ToXml()).Descendants()
+            return double.TryParse(XDocument.Parse(olay.ToXml()).Descendants()
                 .FirstOrDefault(e => e.Name.LocalName == "Data" && (string?)e.Attribute("Name") == "BootTime")?.Value,
                 CultureInfo.InvariantCulture, out var ms) ? ms / 1000.0 : null;
         }

@@ -56,7 +56,7 @@ public sealed record SistemBilgisi(
         var yapi = int.TryParse(cv?.GetValue("CurrentBuildNumber") as string, out var y)
             ? y : Environment.OSVersion.Version.Build;
 
-        var sahneVeKonum = new SistemBilgisi(
+        return new SistemBilgisi(
             BilgisayarAdi: Environment.MachineName,
             AnaSurum: AnaSurumBul(yapi),
             Baski: BaskiAdi(cv?.GetValue("EditionID") as string),
@@ -68,7 +68,6 @@ public sealed record SistemBilgisi(
                 "TotalPhysicalMemory"), out var b) ? b : 0,
             SistemDiskiBayt: SistemDiskiBoyutu(),
             SelreraPosKurulu: SelreraPosKuruluMu());
-        return sahneVeKonum;
     }
 
     private static string? WmiIlk(string sorgu, string alan)

@@ -11,13 +11,13 @@ public sealed class Uygulayici
 
     /// <summary>Madde hata verirse durmaz, sonrakilere geçer. İstenirse önce sistem geri
     /// yükleme noktası oluşturulur. Geriye (madde sonuçları, yedek yolu) döner.</summary>
-    public (List<MaddeSonucu> eski, string? yedek) Uygula(
+    public (List<MaddeSonucu> sonuclar, string? yedek) Uygula(
         IReadOnlyList<IMadde> maddeler,
         IProgress<string>? ilerleme = null,
         bool geriYuklemeNoktasi = true)
     {
-        var eski = new List<MaddeSonucu>();
-        if (maddeler.Count == 0) return (eski, null);
+        var sonuclar = new List<MaddeSonucu>();
+        if (maddeler.Count == 0) return (sonuclar, null);
 
         VeriKlasoru.Hazirla();
 
@@ -42,17 +42,17 @@ public sealed class Uygulayici
                 string eskiDeger = madde.Uygula();
                 yedek.Kayitlar.Add(new(madde.Kimlik, madde.Baslik, eskiDeger, DateTime.Now));
                 yedekYolu = YedekDeposu.Kaydet(yedek, yedekYolu);   // her madde sonrası — güvenli
-                eski.Add(new(madde, true, "Uygulandı"));
+                sonuclar.Add(new(madde, true, "Uygulandı"));
                 Gunluk.Yaz("UYGULANDI  " + madde.Kimlik + "  eski=" + Kisalt(eskiDeger));
             }
             catch (Exception hata)
             {
-                eski.Add(new(madde, false, hata.Message));
+                sonuclar.Add(new(madde, false, hata.Message));
                 Gunluk.Yaz("HATA       " + madde.Kimlik + "  " + hata.Message);
                 ilerleme?.Report("   ✖ " + hata.Message);
             }
         }
-        return (eski, yedekYolu);
+        return (sonuclar, yedekYolu);
     }
 
     /// <summary>Listede olmayan / geri alınamaz maddeler sessizce atlanır, rapora yazılır.</summary>

@@ -33,8 +33,8 @@ public sealed class DefenderMuafiyetiMaddesi(ISistem sistem) : MaddeTabani("kasa
     public override MaddeDurumu Oku()
     {
         var muaf = Mevcut();
-        var backend = Klasorler().Count(k => !muaf.Contains(k));
-        return new MaddeDurumu(backend == 0, backend == 0 ? "Muaf" : $"{backend} klasör taranıyor", "Muaf");
+        var taranan = Klasorler().Count(k => !muaf.Contains(k));
+        return new MaddeDurumu(taranan == 0, taranan == 0 ? "Muaf" : $"{taranan} klasör taranıyor", "Muaf");
     }
 
     public override string Uygula()

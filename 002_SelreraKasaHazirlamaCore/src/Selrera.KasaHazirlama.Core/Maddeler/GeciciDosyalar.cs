@@ -36,14 +36,14 @@ public sealed class GeciciDosyaMaddesi() : MaddeTabani("kasa.gecici-dosyalar", B
     public override string Uygula()
     {
         // Silinemeyen dosyalar sayılmasın diye sadece silineni topluyoruz.
-        long kb = 0;
+        long bayt = 0;
         foreach (var f in Dosyalar())
         {
-            try { var b = f.Length; f.Delete(); kb += b; }
+            try { var b = f.Length; f.Delete(); bayt += b; }
             catch (IOException) { } // açık olan dosyalar kalır, sonraki çalıştırmada gider
             catch (UnauthorizedAccessException) { }
         }
-        return $"{kb / 1024 / 1024} MB silindi";
+        return $"{bayt / 1024 / 1024} MB silindi";
     }
 
     public override void GeriAl(string eskiDeger) =>
