@@ -44,14 +44,14 @@ public partial class App : Application
 
             if (!uygula)
             {
-                Rapor.Kaydet(Rapor.Olustur(sistem, okunanlar, oncesi, null, null), "denetim");
+                Rapor.Kaydet(Rapor.Olustur(sistem, okunanlar, oncesi), "denetim");
                 return okunanlar.Any(o => o.Madde.Oneri == Oneri.Onerilen && o.Durum is {Uygun: false}) ? 1 : 0;
             }
 
             var onerilenler = okunanlar
                 .Where(o => o.Madde.Oneri == Oneri.Onerilen && o.Durum is {Uygun: false})
                 .Select(o => o.Madde).ToList();
-            var (sonuclar, _) = new Uygulayici(sistem).Uygula(onerilenler, null, true);
+            var (sonuclar, _) = new Uygulayici(sistem).Uygula(onerilenler);
 
             var uygulananlar = maddeler.Select(OkunanMadde.Oku).ToList();
             Rapor.Kaydet(Rapor.Olustur(sistem, uygulananlar, Olcum.Al("komut satırı: sonra"), sonuclar,

@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
 using Selrera.KasaHazirlama.Core;
-using IO = System.IO;
 
 namespace Selrera.KasaHazirlama;
 
@@ -105,17 +104,14 @@ public sealed class BolumGrubu : Bildiren
         Maddeler = new ObservableCollection<MaddeSatiri>(maddeler);
     }
 
-    public Bolum Bolum {
-        get;
-    }
+    public Bolum Bolum { get; }
     public string Ad => BolumAdlari.Ad(Bolum);
     public string Aciklama => BolumAdlari.Aciklama(Bolum);
-    public ObservableCollection<MaddeSatiri> Maddeler {
-        get;
-    }
+    public ObservableCollection<MaddeSatiri> Maddeler { get; }
 
     /// <summary>Grup ekranda açık mı?</summary>
-    public bool Acik {
+    public bool Acik
+    {
         get => acik;
         set => Ata(ref acik, value);
     }
@@ -150,7 +146,7 @@ public sealed class GenislikCevirici : IValueConverter
     public static readonly GenislikCevirici Ornek = new();
 
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture) =>
-        value is double genislik ? Math.Max(200, genislik - 110) : (object)600.0;
+        value is double genislik ? Math.Max(200, genislik - 110) : 600.0;
 
     public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) =>
         throw new NotSupportedException();
